@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class trackNotifications : MonoBehaviour
+{
+	public void updateLabel()
+	{
+		int num = this.notificationList.options.Count - 1;
+		if (num > 0)
+		{
+			base.gameObject.SetActive(true);
+			this.myLabel.text = num.ToString();
+			base.gameObject.GetComponent<BlinkImage>().startBlinking();
+		}
+		else
+		{
+			base.gameObject.SetActive(false);
+		}
+	}
+
+	public Dropdown notificationList;
+
+	public Text myLabel;
+}
