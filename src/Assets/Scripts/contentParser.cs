@@ -191,6 +191,7 @@ public class contentParser: MonoBehaviour {
 								float newRatio = (resizeX < resizeY ? resizeX : resizeY);
 								TextureScale.Bilinear( resizedTex, (int)(newRatio * tex.width), (int)(newRatio * tex.height) );
 							}
+							myInput.GetComponent<setParameter>().setVariable(resizedTex.EncodeToPNG());
 							myInput.transform.Find("RawImage").GetComponent<Image>().sprite = Sprite.Create(resizedTex, new Rect(0, 0, resizedTex.width, resizedTex.height), new Vector2(0.5f, 0.5f));
 							myInput.transform.Find("Text").GetComponent<Text>().text = tex.name;
 						});
@@ -921,5 +922,43 @@ public class contentParser: MonoBehaviour {
 	}
 	public void ResetParser() {
 			contentElements = new Dictionary<string, GameObject> ();
+	}
+	//builds each element of a page with the processMain_ method of its name, the children of tr, td, bg and contentElement inside it
+	public void processContent(XmlNode xmlNode, GameObject parentObject) {
+		foreach (XmlNode node in xmlNode.ChildNodes) {
+			GameObject innerObject = null;
+			switch (node.Name) {
+				case "text":
+					Font font = node.Attributes ["font"] == null ? gameControl.normalFont : (node.Attributes ["font"].Value == "bold" ? gameControl.boldFont : gameControl.italicFont);
+					processMain_text (node, ref parentObject, gameControl.getColor ("black"), font);
+					break;
+				case "button": processMain_button (node, ref parentObject); break;
+				case "buttonList": processMain_buttonList (node, ref parentObject); break;
+				case "submit": processMain_submit (node, ref parentObject); break;
+				case "inputbox": processMain_inputbox (node, ref parentObject, 1, node.Attributes ["type"] == null ? "text" : node.Attributes ["type"].Value); break;
+				case "checkbox": processMain_checkbox (node, ref parentObject); break;
+				case "hidden": processMain_hidden (node, ref parentObject); break;
+				case "switch": processMain_switch (node, ref parentObject); break;
+				case "slider": processMain_slider (node, ref parentObject); break;
+				case "select": processMain_select (ref parentObject, node); break;
+				case "uploadfile": processMain_uploadfile (node, ref parentObject); break;
+				case "bar": processMain_bar (node, ref parentObject); break;
+				case "img": processMain_img (node, ref parentObject); break;
+				case "countdown": processMain_countdown (node, ref parentObject); break;
+				case "empty": processMain_empty (ref parentObject); break;
+				case "travelWidget": processMain_travelWidget (node, ref parentObject); break;
+				case "teacherNinja": processMain_teacherNinja (node, ref parentObject); break;
+				case "repShop": processMain_repShop (node, ref parentObject); break;
+				case "rewardedAdsBtn": processMain_rewardedAdsBtn (node, ref parentObject); break;
+				case "notification": processMain_notification (node); break;
+				case "tr": innerObject = processMain_tr (parentObject, node); break;
+				case "td": innerObject = processMain_td (parentObject, node); break;
+				case "bg": innerObject = processMain_bg (node, ref parentObject); break;
+				case "contentElement": innerObject = processMain_contentElement (parentObject, node); break;
+			}
+			if (innerObject != null) {
+				processContent (node, innerObject);
+			}
+		}
 	}
  }
