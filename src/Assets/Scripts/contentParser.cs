@@ -611,13 +611,13 @@ public class contentParser: MonoBehaviour {
 			string timeText;
 			if (xmlNode != null && xmlNode.Attributes ["format"] != null && xmlNode.Attributes ["format"].Value == "true") {
 				TimeSpan timeSpan = TimeSpan.FromSeconds (curTime);
-				if (curTime > 86400) {
+				if (curTime >= 86400) {
 					timeText = string.Format ("{0:D} days, {1:D} hours, {2:D} minutes, {3:D} seconds",
 						timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
-				} else if (curTime > 3600) {
+				} else if (curTime >= 3600) {
 					timeText = string.Format ("{0:D} hours, {1:D} minutes, {2:D} seconds",
 						timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
-				} else if (curTime > 60) {
+				} else if (curTime >= 60) {
 					timeText = string.Format ("{0:D} minutes, {1:D} seconds",
 						timeSpan.Minutes, timeSpan.Seconds);
 				} else {
