@@ -86,9 +86,7 @@ namespace UnityEngine {
 			return (GameObject)original.clone ();
 		}
 		internal override Object clone () {
-			GameObject copy = cloneTree (new Dictionary<object, object> (), null);
-			copy.name = name + "(Clone)";
-			return copy;
+			return cloneTree (new Dictionary<object, object> (), null);
 		}
 		// copies the whole tree, then points every copied reference, list and listener at the copy's own parts
 		internal GameObject cloneTree (Dictionary<object, object> map, Transform parent) {
@@ -106,7 +104,10 @@ namespace UnityEngine {
 			copy.transform.children = new List<Transform> ();
 			copy.transform.parentTransform = parent;
 			foreach (Transform child in transform) copy.transform.children.Add (child.gameObject.cloneTree (map, copy.transform).transform);
-			if (top) foreach (Component part in map.Values.OfType<Component> ().ToList ()) remap (part, map);
+			if (top) {
+				copy.name = name + "(Clone)";
+				foreach (Component part in map.Values.OfType<Component> ().ToList ()) remap (part, map);
+			}
 			return copy;
 		}
 		static void remap (Component part, Dictionary<object, object> map) {

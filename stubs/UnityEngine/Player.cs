@@ -83,7 +83,7 @@ namespace UnityEngine {
 
 		// one line of input; returns what it prints
 		public static string command (string line) {
-			string[] words = line.Trim ().Split (' ', 2);
+			string[] words = line.TrimStart ().TrimEnd ('\r', '\n').Split (' ', 2);
 			string argument = words.Length > 1 ? words[1] : string.Empty;
 			switch (words[0]) {
 			case "click":
@@ -159,6 +159,7 @@ namespace UnityEngine {
 		static string describe (GameObject obj) {
 			string what = string.Empty;
 			foreach (Component part in obj.components) {
+				if (part is Graphic graphic && graphic.alpha < 1) what += " (faded)";
 				if (part is Text text && text.text != string.Empty) what += ": " + text.text.Replace ("\n", " | ");
 				else if (part is InputField input) what += " [input: " + input.text + "]";
 				else if (part is Dropdown dropdown) what += " [select " + dropdown.value + ": " + string.Join (" / ", dropdown.options.Select (option => option.text)) + "]";
