@@ -19,7 +19,7 @@ public class JobTests {
 	[Fact]
 	public void LoginKeepsTheSessionAndShowsTheGameOrTheServersError () {
 		using Game play = new Game (login: true);
-		Assert.Contains ("request /?id=2", play.received ());
+		Assert.Contains ("request /?id=2&pushProvider=push-service%20stand-in&pushRegistrationID=" + play.game.pushServiceRegistrationID, play.received ());
 		Assert.Contains ("post lgn_usr_stpd=bob\n  post login_password=secret", play.received ());
 		Assert.Contains ("new session <session userID=\"" + play.game.playerData.userID + "\" sessionID=\"" + play.game.playerData.sessionID + "\"/>", play.received ());
 		Assert.True (File.Exists (Path.Combine (play.dataFolder, "save.binary")));
