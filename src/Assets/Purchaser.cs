@@ -10,10 +10,9 @@ public class Purchaser : MonoBehaviour {
     public serverCommunicator serverComm;
 
     string customField = string.Empty;
-    reputationShopHandler shop;
 
     void Start() {
-        shop = GetComponent<reputationShopHandler> ();
+        reputationShopHandler shop = GetComponent<reputationShopHandler> ();
         shop.repBtn10.onClick.AddListener (delegate() { buy ("reputation10"); });
         shop.repBtn20.onClick.AddListener (delegate() { buy ("reputation20"); });
         shop.repBtn50.onClick.AddListener (delegate() { buy ("reputation50"); });
@@ -25,7 +24,7 @@ public class Purchaser : MonoBehaviour {
     }
 
     public void updateTexts() {
-        shop = GetComponent<reputationShopHandler> ();
+        reputationShopHandler shop = GetComponent<reputationShopHandler> ();
         showProduct ("reputation10", shop.repTitle10, shop.repPriceTag10);
         showProduct ("reputation20", shop.repTitle20, shop.repPriceTag20);
         showProduct ("reputation50", shop.repTitle50, shop.repPriceTag50);

@@ -34,7 +34,7 @@ namespace UnityEngine {
 			}
 			return (T)original.clone ();
 		}
-		internal virtual Object clone () { return (Object)MemberwiseClone (); }
+		internal virtual Object clone () { return shallowCopy (); }
 		internal Object shallowCopy () { return (Object)MemberwiseClone (); }
 
 		public static void Destroy (Object obj) { if (obj != null) obj.destroy (); }
@@ -82,9 +82,6 @@ namespace UnityEngine {
 			foreach (Transform child in transform) child.gameObject.collect (type, found);
 		}
 
-		public static new GameObject Instantiate (GameObject original) {
-			return (GameObject)original.clone ();
-		}
 		internal override Object clone () {
 			return cloneTree (new Dictionary<object, object> (), null);
 		}
