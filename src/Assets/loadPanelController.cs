@@ -39,6 +39,7 @@ public class loadPanelController : MonoBehaviour {
     }
 
     public void startLoading(string loadText, bool lockScreen = true) {
+        StopAllCoroutines ();
         isLoading = true;
         setLoadText (loadText);
         toggleObjects (1, false, lockScreen);

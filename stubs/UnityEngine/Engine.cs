@@ -149,6 +149,7 @@ namespace UnityEngine {
 			if (coroutine.step ()) Player.coroutines.Add (coroutine);
 			return coroutine;
 		}
+		public void StopAllCoroutines () { Player.coroutines.RemoveAll (coroutine => coroutine.owner == this); }
 	}
 
 	public class Coroutine {

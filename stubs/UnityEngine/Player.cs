@@ -52,6 +52,7 @@ namespace UnityEngine {
 			foreach (MonoBehaviour behaviour in behaviours.ToList ())
 				if (behaviour.started && !behaviour.destroyed && behaviour.gameObject.activeInHierarchy) call (behaviour, "Update");
 			foreach (Coroutine coroutine in coroutines.ToList ()) {
+				if (!coroutines.Contains (coroutine)) continue; // stopped earlier in this frame
 				if (coroutine.owner.destroyed || (Time.time >= coroutine.wakeAt && !coroutine.step ())) coroutines.Remove (coroutine);
 			}
 		}

@@ -74,7 +74,9 @@ public class RuleTests {
 		TcpListener silent = new TcpListener (IPAddress.Loopback, 0);
 		silent.Start ();
 		using Game play = new Game (serverUrl: "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/");
-		play.run ("set loginName bob", "set loginPass secret", "click Login", "wait 1.2");
+		play.run ("set loginName bob", "set loginPass secret");
+		play.game.loadingPanel.GetComponent<loadPanelController> ().stopLoading (); // a load has just ended as the next begins
+		play.run ("click Login", "wait 1.2");
 		Assert.Contains ("timeoutText: Timeout in: 9 seconds", play.screen ());
 		play.run ("wait 9.3");
 		Assert.DoesNotContain ("loadingPanel", play.screen ());
