@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 //Serialization library
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 
@@ -502,8 +503,13 @@ public class gameController : MonoBehaviour {
         if (File.Exists (Application.persistentDataPath + "/save.binary")) {
             BinaryFormatter bf = new BinaryFormatter();
             FileStream file = File.Open (Application.persistentDataPath + "/save.binary", FileMode.Open);
-            playerData = (playerData)bf.Deserialize (file);
-            file.Close ();
+            try {
+                playerData = (playerData)bf.Deserialize (file);
+            } catch (SerializationException) {
+                // an unreadable save is left for the next saveGame to overwrite
+            } finally {
+                file.Close ();
+            }
 
             if (playerData.userID != 0 && playerData.userName != null && playerData.password != null) {
                 loginName.text = playerData.userName;

@@ -14,6 +14,15 @@ public class JobTests {
 		Assert.Contains ("loginMemory [select 0: <b>Remembered Logins</b> / bob]", screen);
 		widgetPanelHandler widgets = play.game.widgetPanel.GetComponent<widgetPanelHandler> ();
 		Assert.False (widgets.combatWidget.gameObject.activeSelf || widgets.sleepWidget.gameObject.activeSelf || widgets.travelWidget.activeSelf);
+
+		// an unreadable save: the start goes on afresh, and the next login saves again
+		string save = Path.Combine (play.dataFolder, "save.binary");
+		File.WriteAllText (save, "not a save");
+		play.start ();
+		Assert.Contains ("loginMemory [select 0: <b>Remembered Logins</b>]", play.screen ());
+		play.run ("set loginName bob", "set loginPass secret", "click Login");
+		Game.until (() => play.screen ().Contains ("Welcome back"));
+		Assert.NotEqual ("not a save", File.ReadAllText (save));
 	}
 
 	[Fact]
