@@ -476,6 +476,8 @@ public class gameController : MonoBehaviour {
                 }
             }
             playerData.loginMemory.Add (username, password);
+        } else {
+            playerData.loginMemory [username] = password;
         }
     }
 

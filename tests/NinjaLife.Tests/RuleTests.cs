@@ -67,6 +67,8 @@ public class RuleTests {
 		using Game play = new Game ();
 		foreach (string name in new[] { "a", "b", "a", "c", "d" }) play.game.addToMemory (name, name + "pw");
 		Assert.Equal (new[] { "a", "c", "d" }, play.game.playerData.loginMemory.Keys.Order ());
+		play.game.addToMemory ("a", "changed");
+		Assert.Equal ("changed", play.game.playerData.loginMemory ["a"]);
 	}
 
 	[Fact]
