@@ -475,10 +475,8 @@ public class gameController : MonoBehaviour {
                     i++;
                 }
             }
-            playerData.loginMemory.Add (username, password);
-        } else {
-            playerData.loginMemory [username] = password;
         }
+        playerData.loginMemory [username] = password;
     }
 
     public void updateLoginData() {
