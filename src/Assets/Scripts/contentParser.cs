@@ -172,7 +172,7 @@ public class contentParser: MonoBehaviour {
 					
 					});
 		
-					return myObject.gameObject;
+					return myObject;
 	}
 	public GameObject processMain_uploadfile(XmlNode xmlNode, ref GameObject parentObject) {
 					UnityEngine.UI.Button myInput = GameObject.Instantiate (fileuploadPrefab);
@@ -201,7 +201,7 @@ public class contentParser: MonoBehaviour {
 	}
 	public GameObject processMain_inputbox(XmlNode xmlNode, ref GameObject parentObject, int heightFactor = 1, string type = "text") {
 					InputField myInput = GameObject.Instantiate (inputPrefab);
-					(myInput).transform.SetParent (parentObject.transform);
+					myInput.transform.SetParent (parentObject.transform);
 					adjustTransform (myInput.gameObject, 0, 0, 0, 0, 0, 0, 0, 1, 1);
 		
 					myInput.lineType = InputField.LineType.MultiLineNewline;
@@ -445,7 +445,7 @@ public class contentParser: MonoBehaviour {
 
 		adjustTransform (myBtn.gameObject, 0, 0, 0, 0, elementHeight, 0.0f + leftPadding, 0, 1 - rightPadding, 1, 0.5f);
 					
-		generalFunction (myBtn.gameObject, inputNode);
+		addContentControl (myBtn.gameObject, inputNode);
 		myBtn.GetComponentInChildren<Text> ().color = gameControl.getColor (fontColor);
 		
 		if (inputNode != null) {
@@ -490,7 +490,7 @@ public class contentParser: MonoBehaviour {
 		
 		return myBtn.gameObject;
 	}
-	public GameObject processMain_panel(ref Canvas parentObject, XmlNode barNode = null) {
+	public GameObject processMain_panel(ref Canvas parentObject, XmlNode panelNode = null) {
 					GameObject panel = GameObject.Instantiate (panelPrefab);
 					panel.transform.SetParent (parentObject.transform);
 					panel.name = "Panel";
@@ -532,7 +532,7 @@ public class contentParser: MonoBehaviour {
 						inputBarScript.valueActive (false);
 					}
 					if (barNode.Attributes ["height"] != null) {
-						myObject.GetComponent<UnityEngine.UI.LayoutElement> ().preferredHeight = float.Parse (barNode.Attributes ["height"].Value);;
+						myObject.GetComponent<UnityEngine.UI.LayoutElement> ().preferredHeight = float.Parse (barNode.Attributes ["height"].Value);
 
 						inputBarScript.setHeight (float.Parse (barNode.Attributes ["height"].Value));
 					}
@@ -566,15 +566,15 @@ public class contentParser: MonoBehaviour {
 		childRectTransform.localScale = new Vector3 (0f, 0f, 0f);
 		childRectTransform.pivot = new Vector2 (0, 1);
 		
-		generalFunction (imgParentNode, imgNode);
+		addContentControl (imgParentNode, imgNode);
 		imageComponent.preserveAspect = true;
 		setObjectHeight (imgParentNode, imgNode);
 
-		StartCoroutine(downloadImg(imgURL, (status) => {
-			if (status == null) {
+		StartCoroutine(downloadImg(imgURL, (texture) => {
+			if (texture == null) {
 				return;
 			}
-			imageComponent.sprite = Sprite.Create(status, new Rect(0, 0, status.width, status.height), new Vector2(0.5f, 0.5f));
+			imageComponent.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 			childRectTransform.localScale = new Vector3 (1, 1, 1);
 		}));
 		return imgParentNode;
@@ -652,7 +652,7 @@ public class contentParser: MonoBehaviour {
 
 		adjustTransform (newTextNode, 0, 0, 0, 0, 0, 0, 0, 1, 1);
 
-		generalFunction (newTextNode, textNode);
+		addContentControl (newTextNode, textNode);
 		
 		Text newText = newTextNode.GetComponent<Text> ();
 		newText.alignment = TextAnchor.UpperLeft;
@@ -837,7 +837,7 @@ public class contentParser: MonoBehaviour {
 						}
 					}
 	}
-	public void generalFunction(GameObject refObject, XmlNode xmlNode) {
+	public void addContentControl(GameObject refObject, XmlNode xmlNode) {
 		if (xmlNode != null) {
 			if (xmlNode.Attributes ["contentControl"] != null) {
 				if (refObject.GetComponent<UnityEngine.UI.Button> () == null) {
@@ -850,14 +850,14 @@ public class contentParser: MonoBehaviour {
 			}
 		}
 	}
-	public void adjustTransform(GameObject myObject, float anchoPosX = 0, float anchoPosY = 0, float anchoPosZ = 0, float sizeX = 0, float sizeY = 0, float ancoMinX = 0,  float ancoMinY = 0, float ancoMaxX = 1, float ancoMaxY = 1, float pivotX = 0.5f, float pivotY = 1, float scaleX = 1, float scaleY = 1, float scaleZ = 1) {
+	public void adjustTransform(GameObject myObject, float anchorPosX = 0, float anchorPosY = 0, float anchorPosZ = 0, float sizeX = 0, float sizeY = 0, float anchorMinX = 0,  float anchorMinY = 0, float anchorMaxX = 1, float anchorMaxY = 1, float pivotX = 0.5f, float pivotY = 1, float scaleX = 1, float scaleY = 1, float scaleZ = 1) {
 					RectTransform rt = myObject.GetComponent<RectTransform> ();
 					rt.sizeDelta = new Vector2 (sizeX, sizeY);
-					rt.anchorMin = new Vector2 (ancoMinX, ancoMinY);
-					rt.anchorMax = new Vector2 (ancoMaxX, ancoMaxY);
-					rt.anchoredPosition3D = new Vector3 (anchoPosX, anchoPosY, anchoPosZ);
+					rt.anchorMin = new Vector2 (anchorMinX, anchorMinY);
+					rt.anchorMax = new Vector2 (anchorMaxX, anchorMaxY);
+					rt.anchoredPosition3D = new Vector3 (anchorPosX, anchorPosY, anchorPosZ);
 		
-					rt.localScale = new Vector3 (scaleX, scaleY, scaleZ); ;
+					rt.localScale = new Vector3 (scaleX, scaleY, scaleZ);
 					rt.pivot = new Vector2 (pivotX, pivotY);
 	}
 		
@@ -879,7 +879,7 @@ public class contentParser: MonoBehaviour {
 							if (xmlNode.Attributes ["width"].Value.Contains ("%")) {
 								setWidth = float.Parse (xmlNode.Attributes ["width"].Value.Replace ("%", "")) / 100f * canvasWidth;
 							} else {
-								setWidth = (float.Parse (xmlNode.Attributes ["width"].Value));
+								setWidth = float.Parse (xmlNode.Attributes ["width"].Value);
 
 							}
 							myObject.GetComponent<UnityEngine.UI.LayoutElement> ().minWidth = setWidth;
@@ -916,9 +916,9 @@ public class contentParser: MonoBehaviour {
 		canvasWidth = gameObject.GetComponent<gameController> ().mainCanvas.GetComponent<RectTransform> ().rect.width;
 		canvasHeight = gameObject.GetComponent<gameController> ().mainCanvas.GetComponent<RectTransform> ().rect.height;
 		//make phones more 8:5 and keep the screen filled
-		float aspectRatioModifier = (float) Mathf.Pow(8 * canvasWidth / canvasHeight, 0.6f);
+		float aspectRatioModifier = Mathf.Pow(8 * canvasWidth / canvasHeight, 0.6f);
 
-		prefWidth = (float)(canvasWidth / aspectRatioModifier);
+		prefWidth = canvasWidth / aspectRatioModifier;
 	}
 	public void ResetParser() {
 			contentElements = new Dictionary<string, GameObject> ();
