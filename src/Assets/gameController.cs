@@ -84,9 +84,7 @@ public class gameController : MonoBehaviour {
     string pushRegistrationID = string.Empty;
 
     void Start() {
-        UTNotifications.Manager nManager = UTNotifications.Manager.Instance;
-
-        nManager.OnSendRegistrationId += SendRegistrationId;
+        UTNotifications.Manager.Instance.OnSendRegistrationId += SendRegistrationId;
         UTNotifications.Manager.Instance.Initialize (false, 0, false);
         
         serverComm = GetComponent<serverCommunicator> ();
@@ -227,11 +225,11 @@ public class gameController : MonoBehaviour {
         next.onClick.AddListener (delegate() {
             bool adv = true;
             switch (newRegStep) {
-            case 1: adv = (Reg_village != string.Empty) ? true : false; break;
-            case 2: adv = (Reg_clan != string.Empty) ? true : false; break;
-            case 3: adv = (Reg_gender != string.Empty) ? true : false; break;
-            case 4: adv = (Reg_password_v != string.Empty) ? true : false; break;
-            case 5: adv = (Reg_mail != string.Empty) ? true : false; break;
+            case 1: adv = Reg_village != string.Empty; break;
+            case 2: adv = Reg_clan != string.Empty; break;
+            case 3: adv = Reg_gender != string.Empty; break;
+            case 4: adv = Reg_password_v != string.Empty; break;
+            case 5: adv = Reg_mail != string.Empty; break;
             }
             if (adv) {
                 if (Reg_step < 4) {
@@ -262,29 +260,29 @@ public class gameController : MonoBehaviour {
         loadPanelControl.stopLoading ();
     }
 
-    public IEnumerator MoveOverSeconds (GameObject objectToMove, Vector2 endAncoMin, Vector2 endAncoMax, float seconds, bool killOnEnd = false) {
+    public IEnumerator MoveOverSeconds (GameObject objectToMove, Vector2 endAnchorMin, Vector2 endAnchorMax, float seconds, bool killOnEnd = false) {
         float elapsedTime = 0f;
         RectTransform transform = objectToMove.GetComponent<RectTransform>();
-        Vector2 startAncoMin = transform.anchorMin;
-        Vector2 startAncoMax = transform.anchorMax;
+        Vector2 startAnchorMin = transform.anchorMin;
+        Vector2 startAnchorMax = transform.anchorMax;
         while (elapsedTime < seconds) {
-            transform.anchorMin = Vector2.Lerp(startAncoMin, endAncoMin, (elapsedTime / seconds));
-            transform.anchorMax = Vector2.Lerp(startAncoMax, endAncoMax, (elapsedTime / seconds));
+            transform.anchorMin = Vector2.Lerp(startAnchorMin, endAnchorMin, (elapsedTime / seconds));
+            transform.anchorMax = Vector2.Lerp(startAnchorMax, endAnchorMax, (elapsedTime / seconds));
             elapsedTime += Time.deltaTime;
             yield return new WaitForEndOfFrame();
         }
-        transform.anchorMin = endAncoMin;
-        transform.anchorMax = endAncoMax;
+        transform.anchorMin = endAnchorMin;
+        transform.anchorMax = endAnchorMax;
         if (killOnEnd) {
             Destroy (objectToMove);
         }
     }
 
     public void loginScreen() {
-        StartCoroutine (loginScreenRutine ());
+        StartCoroutine (loginScreenRoutine ());
     }
 
-    IEnumerator loginScreenRutine() {
+    IEnumerator loginScreenRoutine() {
         loadPanelController loadPanelControl = loadingPanel.GetComponent<loadPanelController> ();
         loadPanelControl.startLoading ("Going to register screen");
         loginAnim.SetBool ("isHidden", false);
@@ -298,10 +296,10 @@ public class gameController : MonoBehaviour {
     }
 
     public void gameScreen() {
-        StartCoroutine (gameScreenRutine ());
+        StartCoroutine (gameScreenRoutine ());
     }
 
-    IEnumerator gameScreenRutine() {
+    IEnumerator gameScreenRoutine() {
         loginAnim.SetBool ("isHidden", true);
         gameAnim.SetBool ("isHidden", false);
         logoAnim.SetBool ("isUp", false);
@@ -558,6 +556,6 @@ public class gameController : MonoBehaviour {
             case "darkgrey": return darkgrey;
             case "dark": return dark;
         }
-        return new Color (1, 1, 1, 1);
+        return white;
     }
 }
