@@ -29,8 +29,8 @@ public class loadPanelController : MonoBehaviour {
         }
 		outerLoadCircle.GetComponent<Image> ().CrossFadeAlpha (alpha, fadeTime, ignoreTimeScale);
 		innerLoadCircle.GetComponent<Image> ().CrossFadeAlpha (alpha, fadeTime, ignoreTimeScale);
-		loadingText.GetComponent<Text> ().CrossFadeAlpha (alpha, fadeTime, ignoreTimeScale);
-		timeoutText.GetComponent<Text> ().CrossFadeAlpha (alpha, fadeTime, ignoreTimeScale);
+		loadingText.CrossFadeAlpha (alpha, fadeTime, ignoreTimeScale);
+		timeoutText.CrossFadeAlpha (alpha, fadeTime, ignoreTimeScale);
     }
 
     IEnumerator toggleActiveAfterTime(float time, bool toggle) {
@@ -54,7 +54,7 @@ public class loadPanelController : MonoBehaviour {
     public IEnumerator timeoutUpdater() {
         curLoadTime = timeoutSecs;
         while(isLoading && curLoadTime > 0) {
-            timeoutText.text = ("Timeout in: "+ curLoadTime +" seconds");
+            timeoutText.text = "Timeout in: "+ curLoadTime +" seconds";
             curLoadTime--;
             yield return new WaitForSeconds (1f);
         }

@@ -34,11 +34,11 @@ public class mapHandler : MonoBehaviour {
         float normX = 29.5f + (47.86f * x);
         float normY = -25f - (42.4f * y);
         
-        float a = LimitToRange (userX / 25f, 0f, 1f);
-         float b = 1 - LimitToRange (userY/ 20f, 0f, 1f);
+        float horizontalPosition = LimitToRange (userX / 25f, 0f, 1f);
+         float verticalPosition = 1 - LimitToRange (userY/ 20f, 0f, 1f);
         
-        myContent.horizontalNormalizedPosition = a;
-        myContent.verticalNormalizedPosition = b;
+        myContent.horizontalNormalizedPosition = horizontalPosition;
+        myContent.verticalNormalizedPosition = verticalPosition;
         
         playerIcon.GetComponent<RectTransform> ().localPosition = new Vector3(normX, normY, 0);
     }

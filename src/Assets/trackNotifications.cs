@@ -5,11 +5,11 @@ public class trackNotifications : MonoBehaviour
 {
 	public void updateLabel()
 	{
-		int num = this.notificationList.options.Count - 1;
-		if (num > 0)
+		int notificationCount = this.notificationList.options.Count - 1;
+		if (notificationCount > 0)
 		{
 			base.gameObject.SetActive(true);
-			this.myLabel.text = num.ToString();
+			this.myLabel.text = notificationCount.ToString();
 			base.gameObject.GetComponent<BlinkImage>().startBlinking();
 		}
 		else
