@@ -443,7 +443,7 @@ public class contentParser: MonoBehaviour {
 		myBtn.GetComponent<UnityEngine.UI.LayoutElement> ().minHeight = elementHeight;
 		myBtn.GetComponent<UnityEngine.UI.LayoutElement>().preferredWidth = prefWidth;
 
-		adjustTransform (myBtn.gameObject, 0, 0, 0, 0, elementHeight, 0.0f + leftPadding, 0, 1 - rightPadding, 1, 0.5f);
+		adjustTransform (myBtn.gameObject, 0, 0, 0, 0, elementHeight, leftPadding, 0, 1 - rightPadding, 1, 0.5f);
 					
 		addContentControl (myBtn.gameObject, inputNode);
 		myBtn.GetComponentInChildren<Text> ().color = gameControl.getColor (fontColor);
